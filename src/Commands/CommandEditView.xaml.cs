@@ -1,0 +1,32 @@
+using System.Windows.Controls;
+using TALDEZA.QSys.Remote;
+using ActiproSoftware.Windows.Controls.Editors;
+using TALDEZA.TaldeTro.EditHelper;
+
+namespace TALDEZA.TaldeTro.Commands
+{
+    /// <summary>
+    /// Interaction logic for CommandEditView.xaml
+    /// </summary>
+    public partial class CommandEditView : UserControl
+    {
+        public CommandEditView()
+        {
+            this.Resources.MergedDictionaries.Add(SharedDictionaryManager.SharedDictionary);
+            this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// Commits pending edits only when DataContext implements IMultiEdit. Otherwise it does
+        /// nothing.
+        /// </summary>
+        public void Apply()
+        {
+            IMultiEdit editDesignSettings = this.DataContext as IMultiEdit;
+            if (editDesignSettings != null)
+            {
+                editDesignSettings.Apply();
+            }
+        }
+	}
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Windows.Data;
+using System.Windows;
+
+namespace TALDEZA.TaldeTro.Scheduling
+{
+    /// <summary>
+    /// Binds an enum to radio buttons; the string parameter names the member each button stands
+    /// for.
+    /// </summary>
+    public class RecurrenceEndConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            if (!(parameter is string))
+                return DependencyProperty.UnsetValue;
+
+            // A value outside the enum yields UnsetValue rather than false.
+            if (!Enum.IsDefined(value.GetType(), value))
+                return DependencyProperty.UnsetValue;
+
+            return Enum.Parse(value.GetType(), parameter.ToString()).Equals(value);
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            if (!(parameter is string))
+                return DependencyProperty.UnsetValue;
+
+            return Enum.Parse(targetType, parameter.ToString());
+        }
+    }
+}

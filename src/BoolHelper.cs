@@ -5,7 +5,7 @@ namespace TALDEZA.TaldeTro
         /// <summary>
         /// Returns true only for a boxed true; null, false and any non-bool value give false.
         /// </summary>
-        public static bool GetBool(object value)
+        public static bool GetBool(this object value)
         {
             if (value is bool)
                 return (bool)value;

@@ -8,14 +8,14 @@ namespace TALDEZA.TaldeTro
 	/// <summary>
 	/// Mainly for use in UI - will enumerate the aliased string if it exists, or the enum value otherwise.
 	/// </summary>
-	public class DescriptiveEnum
+	public static class DescriptiveEnum
 	{
 		/// <summary>
 		/// For an enum value, returns the first DescriptionAttribute text of its field, else
 		/// ToString(). GetField returns null for a combined flags value that has no single named
 		/// field, so that case throws.
 		/// </summary>
-		public static string GetDescription(object value)
+		public static string GetDescription(this object value)
 		{
 			string desc = value.ToString();
 			Type type = value.GetType();

@@ -69,6 +69,9 @@ namespace TALDEZA.TaldeTro
         /// Not created here, so SnmpManager stays null until it is assigned.
         /// </summary>
         Snmp.Manager _SnmpManager;
+        Softphone.Manager _SoftphoneManager;
+        Contacts.Manager _ContactsManager;
+        UCIs.Manager _UciManager = new UCIs.Manager();
         bool _IsExportingEnabled;
         string _ExportAddress;
         string _ExportDirectory;
@@ -279,6 +282,10 @@ namespace TALDEZA.TaldeTro
             this._Commands.Clear();
 
             this.PriorityManager.Reset();
+            this.UciManager.Reset();
+            this.SnmpManager = null;
+            this.SoftphoneManager = null;
+            this.ContactsManager = null;
 
             foreach (var i in this.Zones)
             {
@@ -629,6 +636,40 @@ namespace TALDEZA.TaldeTro
                 this._SnmpManager = value;
                 this.OnPropertyChanged("SnmpManager");
             }
+        }
+
+        /// <summary>
+        /// Settings for the softphones, null until loaded
+        /// </summary>
+        public Softphone.Manager SoftphoneManager
+        {
+            get { return this._SoftphoneManager; }
+            set
+            {
+                this._SoftphoneManager = value;
+                this.OnPropertyChanged("SoftphoneManager");
+            }
+        }
+
+        /// <summary>
+        /// The contact books, null until loaded
+        /// </summary>
+        public Contacts.Manager ContactsManager
+        {
+            get { return this._ContactsManager; }
+            set
+            {
+                this._ContactsManager = value;
+                this.OnPropertyChanged("ContactsManager");
+            }
+        }
+
+        /// <summary>
+        /// The user control interfaces of the design
+        /// </summary>
+        public UCIs.Manager UciManager
+        {
+            get { return this._UciManager; }
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace TALDEZA.TaldeTro
 			};
 			_getFilesRecursively.TaskDone += new Task.TaskDoneHandler((t) =>
 			{
-				HttpFileListEventArgs args = new HttpFileListEventArgs() { Files = new List<string>() };
+				HttpFileListEventArgs args = new HttpFileListEventArgs() { Files = new List<string>(), Error = t.IsError ? new Exception(t.Error) : null };
 				// Make the filenames relative
 				foreach (File f in _getFilesRecursively.Files)
 				{

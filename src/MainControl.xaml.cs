@@ -9,7 +9,6 @@ using System.Windows.Controls;
 using System.Windows.Threading;
 using System.Windows.Data;
 using System.Windows.Controls.Primitives;
-using WPFWindowMessageBox = TALDEZA.TaldeTro.Util.WPFWindowMessageBox;
 
 using TALDEZA.TaldeTro.Configuration;
 using TALDEZA.TaldeTro.Inventory;
@@ -17,7 +16,6 @@ using TALDEZA.TaldeTro.ExternalControls;
 using TALDEZA.TaldeTro.Security;
 using Util = TALDEZA.TaldeTro.Util;
 
-using TALDEZA.QSys.Common;
 using TALDEZA.QSys.Discovery;
 using System.Net.Http;
 using TALDEZA.Common.Auth;
@@ -398,6 +396,9 @@ namespace TALDEZA.TaldeTro
                 StatusMessage = "Loading paging configuration...";
                 ParseResources.LoadPagingConfig(await afile.LoadXml(ParseResources.FileName), DesignSettings.Current);
 
+                StatusMessage = "Loading user control interfaces...";
+                ParseResources.LoadUciConfig(await afile.LoadXml(ParseResources.UCIFileName), DesignSettings.Current);
+
                 StatusMessage = "Loading named controls...";
                 Manager man = DesignSettings.Current.ExternalControls;
                 doc = await afile.LoadXml("/ExternalControls");
@@ -411,6 +412,15 @@ namespace TALDEZA.TaldeTro
                 // Reflect cores are asked for the schedule file name in lower case.
                 doc = await afile.LoadXml(IsReflect ? Scheduling.Schedule.FileName.ToLower() : Scheduling.Schedule.FileName);
                 schedule.Parse(doc);
+
+                StatusMessage = "Loading SNMP settings...";
+                DesignSettings.Current.SnmpManager = await Snmp.Manager.Load(afile);
+
+                StatusMessage = "Loading softphone settings...";
+                DesignSettings.Current.SoftphoneManager = await Softphone.Manager.Load(afile);
+
+                StatusMessage = "Loading contacts...";
+                DesignSettings.Current.ContactsManager = await Contacts.Manager.Load(afile);
 
                 // Without Core Manager, settings are marked clean so the close and save prompts
                 // stay quiet, and OnCancelPassword lets the host close the panel before any timer
@@ -443,9 +453,11 @@ namespace TALDEZA.TaldeTro
                 // Core Manager handles authorization for the rest
                 if (IsLocal)
                 {
-                    // For local files there is no server check, so a non-guest must match the
-                    // entered PIN and every user needs administration access, or the password
-                    // prompt is shown again.
+                    // For local files there is no server check, so the user named by UserName
+                    // (else the guest) must match the entered PIN and every user needs
+                    // administration access, or the password prompt is shown again.
+                    CurrentUser = DesignSettings.Current.UserManager.Users.FirstOrDefault(u => u.Name == UserName)
+                        ?? DesignSettings.Current.UserManager.GuestAccount;
                     if ((CurrentUser.IsGuest != true && CurrentUser.Pin != _Password.Password) || CurrentUser.IsAdministrationInterfaceAllowed != true)
                     {
                         _Password.Password = string.Empty;
@@ -519,6 +531,12 @@ namespace TALDEZA.TaldeTro
                     await DesignSettings.Current.Schedule.Save(af);
                     StatusMessage = "Saving settings...";
                     await Extract.Save(af, DesignSettings.Current);
+                    StatusMessage = "Saving SNMP settings...";
+                    await DesignSettings.Current.SnmpManager.Save(af);
+                    StatusMessage = "Saving softphone settings...";
+                    await DesignSettings.Current.SoftphoneManager.Save(af);
+                    StatusMessage = "Saving contacts...";
+                    await DesignSettings.Current.ContactsManager.Save(af);
                 }
                 StatusMessage = "Saving Done";
                 await Task.Delay(TimeSpan.FromSeconds(1));
@@ -656,15 +674,13 @@ namespace TALDEZA.TaldeTro
                 var files = await af.LoadJsonMedia("/media/Preambles");
                 if (files != null)
                 {
-                    // The result of Replace is discarded, so the list entries keep their full
-                    // paths when they are merged below.
-                    files.ForEach(s => s.Replace("/media/media/Preambles/", string.Empty));
+                    files = files.ConvertAll(s => s.Replace("/media/media/Preambles/", string.Empty));
                     MergeLists(files, DesignSettings.Current.Preambles, true);
                 }
                 files = await af.LoadJsonMedia("/media/Messages");
                 if(files != null)
                 {
-                    files.ForEach(s => s.Replace("/media/media/Messages/", string.Empty));
+                    files = files.ConvertAll(s => s.Replace("/media/media/Messages/", string.Empty));
                     MergeLists(files, DesignSettings.Current.Messages, false);
                 }
             }

@@ -95,8 +95,15 @@ namespace TALDEZA.TaldeTro
 
 		#region Uci Config
 
+		/// <summary>
+		/// Adds one UCI for each &lt;UCI Name FileName/&gt; of the design's UCI file.
+		/// </summary>
 		public static void LoadUciConfig(XmlDocument doc, DesignSettings ps)
 		{
+			foreach (var uciNode in doc.SelectNodes("/UCIs/UCI").OfType<XmlElement>())
+			{
+				ps.UciManager.UCIs.Add(new UCI() { Name = uciNode.GetAttribute("Name"), FileName = uciNode.GetAttribute("FileName") });
+			}
 		}
 
 		#endregion

@@ -18,7 +18,7 @@ namespace TALDEZA.TaldeTro
         /// Walks up the visual tree to the nearest T, starting with sender itself; returns null at
         /// the root or at a non-FrameworkElement.
         /// </summary>
-        public static T GetParent<T>(object sender) where T : class
+        public static T GetParent<T>(this object sender) where T : class
         {
             FrameworkElement fe = sender as FrameworkElement;
             if (fe == null) return null;
@@ -29,7 +29,7 @@ namespace TALDEZA.TaldeTro
         /// <summary>
         /// Returns null when sender is not a FrameworkElement or its DataContext is not a T.
         /// </summary>
-        public static T GetDataContext<T>(object sender) where T : class
+        public static T GetDataContext<T>(this object sender) where T : class
         {
             if (sender is FrameworkElement) return (sender as FrameworkElement).DataContext as T;
             return null;

@@ -6,12 +6,9 @@ using System.IO;
 using TALDEZA.QSys.Discovery;
 using System.Windows;
 using System.Windows.Controls;
-using TALDEZA.Common.Math;
 using System.Windows.Input;
 using TALDEZA.Common;
 using TALDEZA.Common.DragDrop;
-using TALDEZA.TaldeTro.Interop;
-using TALDEZA.Common.CredentialPrompt;
 using System.Globalization;
 
 namespace TALDEZA.TaldeTro.AudioFiles

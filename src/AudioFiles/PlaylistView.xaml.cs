@@ -5,7 +5,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
-using TALDEZA.TaldeTro.AudioFiles.Util;
 
 namespace TALDEZA.TaldeTro.AudioFiles
 {

@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Text;
 using System.ComponentModel;
 using System.Net;
-using TALDEZA.TaldeTro.AudioFiles.Util;
 using System.Windows;
 using System.Linq;
 using System.IO;

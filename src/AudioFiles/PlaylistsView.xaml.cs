@@ -8,7 +8,6 @@ using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
-using TALDEZA.TaldeTro.AudioFiles.Util;
 using System.ComponentModel;
 using TALDEZA.QSys.Discovery;
 

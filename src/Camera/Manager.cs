@@ -15,7 +15,6 @@ using System.Windows.Markup;
 using System.Windows.Media.Imaging;
 using Newtonsoft.Json;
 using TALDEZA.TaldeTro.Inventory;
-using TALDEZA.TaldeTro.Inventory.InventoryQueryer;
 using TALDEZA.TaldeTro.Camera;
 
 namespace TALDEZA.TaldeTro.Camera

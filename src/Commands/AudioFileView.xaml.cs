@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using TALDEZA.QSys.Remote;
 using System.Collections;
 
 namespace TALDEZA.TaldeTro.Commands

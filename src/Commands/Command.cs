@@ -8,18 +8,11 @@ using System.ComponentModel;
 using System.Collections.ObjectModel;
 using System.Windows.Data;
 using System.Windows;
-using TALDEZA.AVB.Tools;
 using TALDEZA.TaldeTro.ExternalControls;
-using TALDEZA.TaldeTro.Window;
 using TALDEZA.TaldeTro.Tags;
 using TALDEZA.TaldeTro.Configuration;
 using TALDEZA.QSys.Discovery;
-using TALDEZA.Common.Licensing;
 using ActiproSoftware.Windows;
-using TALDEZA.TaldeTro.Options;
-using TALDEZA.TaldeTro.Rooms;
-using ActiproSoftware.Collections;
-using TALDEZA.TaldeTro.MessageBoxPlus;
 
 namespace TALDEZA.TaldeTro.Commands
 {

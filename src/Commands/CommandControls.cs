@@ -1,17 +1,10 @@
 using System;
 using System.Windows.Controls;
-using TALDEZA.QSys.Tools;
 using TALDEZA.TaldeTro.ExternalControls;
 using TALDEZA.TaldeTro.Commands;
 using TALDEZA.TaldeTro.Configuration;
 using System.Windows;
-using TALDEZA.AVB.Tools;
 using ActiproSoftware.Windows;
-using TALDEZA.TaldeTro.Options;
-using TALDEZA.TaldeTro.Rooms;
-using QSys.Office365;
-using ActiproSoftware.Collections;
-using TALDEZA.TaldeTro.MessageBoxPlus;
 
 namespace TALDEZA.TaldeTro.Commands
 {

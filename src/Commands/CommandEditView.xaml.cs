@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using TALDEZA.QSys.Remote;
 using ActiproSoftware.Windows.Controls.Editors;
 using TALDEZA.TaldeTro.EditHelper;
 

@@ -215,6 +215,11 @@ namespace TALDEZA.TaldeTro.Commands
 
     public static class MultiEditCommand
     {
+        public static IMultiEdit GetEditCommand(Command cmd)
+        {
+            return GetEditCommand(new[] { cmd });
+        }
+
         /// <summary>
         /// The editor type is chosen from the first command alone. OfType then drops any command of
         /// another type, so a mixed selection edits only the commands that match the first one.

@@ -1,21 +1,11 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
-using TALDEZA.TaldeTro.AddressBook;
-using TALDEZA.TaldeTro.Archive;
-using TALDEZA.TaldeTro.Logging;
-using TALDEZA.TaldeTro.Phonebooks;
-using TALDEZA.TaldeTro.Pilots;
 using TALDEZA.TaldeTro.Security;
 using TALDEZA.TaldeTro.Sources;
 using TALDEZA.TaldeTro.Tags;
 using TALDEZA.TaldeTro.Zones;
-using TALDEZA.QSys.Containers;
-using TALDEZA.QSys.Design;
 using TALDEZA.QSys.Discovery;
-using TALDEZA.QSys.Lib.Design.Files;
-using TaldezaCommon.Configuration;
-using TALDEZA.Security;
 using System;
 using System.Xml;
 
@@ -80,7 +70,7 @@ namespace TALDEZA.TaldeTro.Configuration
 			writer.WriteEndElement();
 		}
 
-		public static async Task Save(AsyncFile asyncFile, Administration.Design.DesignSettings ps)
+		public static async Task Save(AsyncFile asyncFile, DesignSettings ps)
 		{
 			using(var ms = new MemoryStream())
 			{
@@ -91,7 +81,7 @@ namespace TALDEZA.TaldeTro.Configuration
 					writer.WriteStartElement("PagingConfig");
 					writer.WriteAttributeString("Guid", ps.Guid);
 					writer.WriteAttributeString("CoreModel", ps.CoreModel);
-					writer.WriteAttributeString("Version", Design.DesignSettings.CurrentVersion.ToString(3));
+					writer.WriteAttributeString("Version", DesignSettings.CurrentVersion.ToString(3));
 					writer.SetAttributeEnum("DefaultPriorityMode", ps.DefaultPriorityMode);
 					writer.SetAttributeEnum("DefaultQueueTimeout", (int)ps.MessageTimeToLive);
 					writer.SetAttributeEnum("DefaultCancelDelay", (int)ps.CancelMessagePause);
@@ -114,6 +104,7 @@ namespace TALDEZA.TaldeTro.Configuration
 					Commands.Command.CommandsToXml(writer);
 					Sources.PageStation.StationsToXml(writer);
 					ps.UserManager.ToXml(writer);
+					ps.UciManager.ToXml(writer);
 					writer.WriteEndElement();
 				}
 

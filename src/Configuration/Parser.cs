@@ -1,26 +1,12 @@
 using System;
 using System.Collections.Generic;
-using TALDEZA.TaldeTro.AddressBook;
-using TALDEZA.TaldeTro.Archive;
 using TALDEZA.TaldeTro.Commands;
-using TALDEZA.TaldeTro.CreateDialogs;
-using TALDEZA.TaldeTro.Firmware;
-using TALDEZA.TaldeTro.History;
-using TALDEZA.TaldeTro.Phonebooks;
-using TALDEZA.TaldeTro.Pilots;
-using TALDEZA.TaldeTro.ProgressDialogs;
 using TALDEZA.TaldeTro.Properties;
 using TALDEZA.TaldeTro.Security;
 using TALDEZA.TaldeTro.Sources;
-using TALDEZA.TaldeTro.Systems;
 using TALDEZA.TaldeTro.Tags;
 using TALDEZA.TaldeTro.Zones;
-using TALDEZA.QSys.Containers;
-using TALDEZA.QSys.Design;
 using TALDEZA.QSys.Discovery;
-using TALDEZA.QSys.Lib.Design.Files;
-using TaldezaCommon.Configuration;
-using TALDEZA.Security;
 using System.Xml;
 using System.Linq;
 using TALDEZA.TaldeTro.Priorities;
@@ -181,6 +167,7 @@ namespace TALDEZA.TaldeTro.Configuration
 				Commands.Command.CommandsFromXml(pc);
 				ps.UserManager.FromXml(pc);
 				PageStation.StationsFromXml(pc);
+				ps.UciManager.FromXml(pc);
 			}
 			ps.IsDirty = false;
 		}

@@ -1,7 +1,6 @@
 using System;
 using TALDEZA.Common;
 using Newtonsoft.Json;
-using TALDEZA.QSys.Remote;
 
 namespace TALDEZA.TaldeTro.Contacts
 {

@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using TALDEZA.QSys.Remote;
 
 namespace TALDEZA.TaldeTro.Export
 {

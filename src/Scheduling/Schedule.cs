@@ -130,7 +130,7 @@ namespace TALDEZA.TaldeTro.Scheduling
                 {
                     // add happening days that would occur on this day of the month
                     if ((schedEvent.Recurrence != Recurrence.Daily) &&
-                        (schedEvent.Recurrence != Recurrence.Never || normalEventDate != day.Date) &&
+                        (schedEvent.Recurrence != Recurrence.Once || normalEventDate != day.Date) &&
                         (schedEvent.Recurrence != Recurrence.Weekly || !schedEvent.IsDayOfWeekSelected(day.Date.DayOfWeek)) &&
                         (schedEvent.Recurrence != Recurrence.Monthly || schedEvent.DayOfMonth != day.Date.Day))
                         continue;
@@ -143,7 +143,7 @@ namespace TALDEZA.TaldeTro.Scheduling
                     if (normalEventDate > day.Date)
                         continue;
 
-                    if (schedEvent.Recurrence == Recurrence.Never)
+                    if (schedEvent.Recurrence == Recurrence.Once)
                     {
                         if (normalEventDate == day.Date)
                             list.Add(schedEvent.StartDate.TimeOfDay, new EventOccurrence() { Event = schedEvent, Day = dayDate });
@@ -188,7 +188,7 @@ namespace TALDEZA.TaldeTro.Scheduling
                     }
                     else if (schedEvent.Recurrence == Recurrence.Monthly)
                     {
-                        if (schedEvent.RecurrenceMonth == RecurrenceMonth.Date)
+                        if (schedEvent.RecurrenceMonth == RecurrenceMonth.DayOfMonth)
                         {
                             if (day.Date.Day != schedEvent.DayOfMonth)
                                 continue;

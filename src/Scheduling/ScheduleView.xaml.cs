@@ -6,7 +6,7 @@ namespace TALDEZA.TaldeTro.Scheduling
     using System.Windows.Controls;
     using System.Xml;
 
-    using Discovery;
+    using TALDEZA.QSys.Discovery;
     using Common.Enums;
 
     /// <summary>

@@ -295,6 +295,7 @@ namespace TALDEZA.TaldeTro.Softphone
 			using (TextWriter writer = new StreamWriter(ms))
 			{
 				xml.Serialize(writer, this);
+				writer.Flush();
 				await asyncFile.Save(ms, _GlobalConfigFile, "");
 			}
 		}

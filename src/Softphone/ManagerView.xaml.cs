@@ -1,6 +1,6 @@
 namespace TALDEZA.TaldeTro.Softphone
 {
-    using TALDEZA.LanviNix.Discovery;
+    using TALDEZA.QSys.Discovery;
     using System;
     using System.Windows;
     using System.Windows.Controls;

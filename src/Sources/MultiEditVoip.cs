@@ -2,6 +2,7 @@ namespace TALDEZA.TaldeTro.Sources
 {
     using System.Collections.Generic;
     using System.Linq;
+    using TALDEZA.TaldeTro.EditHelper;
 
     class MultiEditVoip : MultiEditPrioritySource<VoipInterface>, IMultiEditBase
     {

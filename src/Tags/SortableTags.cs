@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Media;
-using TALDEZA.TaldeTro.Backups;
 
 namespace TALDEZA.TaldeTro.Tags
 {

@@ -1,0 +1,9 @@
+using System.Collections.ObjectModel;
+
+namespace TALDEZA.TaldeTro.Tags
+{
+    public interface ITagable
+    {
+        ObservableCollection<Tag> Tags { get; }
+    }
+}

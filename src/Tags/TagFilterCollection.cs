@@ -1,0 +1,51 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Linq;
+using TALDEZA.TaldeTro.Filter;
+
+namespace TALDEZA.TaldeTro.Tags
+{
+    /// <summary>
+    /// The tags a FilterButton filters by: an item passes the base filter and, when any tag is
+    /// chosen, carries one of them.
+    /// </summary>
+    public class TagFilterCollection : ObservableCollection<Tag>
+    {
+        public delegate void FilterNameChangedHandler(object sender);
+
+        public event FilterNameChangedHandler FilterNameChanged;
+
+        readonly FilterButton _Owner;
+
+        public TagFilterCollection(FilterButton owner)
+        {
+            _Owner = owner;
+        }
+
+        public Predicate<object> BaseFilter { get; set; }
+
+        public string FilterName
+        {
+            get { return Count == 0 ? "All" : string.Join(", ", this.Select(t => t.Name)); }
+        }
+
+        public bool Filter(object item)
+        {
+            if (BaseFilter != null && !BaseFilter(item))
+            {
+                return false;
+            }
+            var tagable = item as ITagable;
+            return Count == 0 || (tagable != null && tagable.Tags.Any(Contains));
+        }
+
+        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+        {
+            base.OnCollectionChanged(e);
+            OnPropertyChanged(new PropertyChangedEventArgs("FilterName"));
+            FilterNameChanged?.Invoke(this);
+        }
+    }
+}

@@ -145,14 +145,14 @@ namespace TALDEZA.TaldeTro.Scheduling
     public enum RecurrenceEnd
     {
         Never,
-        Until,
-        AfterN,
+        [Description("On")] Until,
+        [Description("After")] AfterN,
     }
 
     public enum RecurrenceMonth
     {
-        DayOfMonth,
-        DayOfWeek,
+        [Description("On the day of the month")] DayOfMonth,
+        [Description("On the weekday of the start")] DayOfWeek,
     }
 }
 

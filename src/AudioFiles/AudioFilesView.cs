@@ -425,6 +425,11 @@ namespace TALDEZA.TaldeTro.AudioFiles
                 Invoke(() =>
                 {
                     SpaceAvailable = string.Format("( {0} available)", Common.Util.SizeInBytes(gdt.BytesAvailable));
+                    // A failed listing keeps a row in the task list so its error shows.
+                    if (gdt.IsError)
+                    {
+                        _Tasks.Add(gdt);
+                    }
                     foreach (var ent in _Entries)
                     {
                         ent.PropertyChanged -= entry_PropertyChanged;
@@ -467,7 +472,7 @@ namespace TALDEZA.TaldeTro.AudioFiles
             Entry ent = sender as Entry;
             if (ent != null && e.PropertyName == "Name")
             {
-                var rename = new HttpRenameEntryTask { Entry = ent, CommMethod = CommMethod };
+                var rename = new HttpRenameEntryTask { Entry = ent, OldName = ent.OldName, CommMethod = CommMethod };
                 _EntriesToSelect.Add(ent.Name);
                 AddTask(rename);
             }

@@ -37,6 +37,7 @@ namespace TALDEZA.TaldeTro.AudioFiles
             try
             {
                 (sender as WebClient).DownloadStringCompleted -= wc_DownloadStringCompleted;
+                CheckError(e);
                 if (e.Error == null)
                 {
                     XmlDocument xmlDoc = new XmlDocument();

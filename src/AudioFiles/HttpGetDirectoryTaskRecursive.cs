@@ -36,7 +36,6 @@ namespace TALDEZA.TaldeTro.AudioFiles
             if (sender.Error != null)
             {
                 this.Error = sender.Error;
-                this.OnTaskDone();
             }
 
             var getDir = sender as HttpGetDirectoryTask;

@@ -15,12 +15,9 @@ namespace TALDEZA.TaldeTro.AudioFiles
         protected override void _Go()
         {
             UriBuilder oldUri = CommMethod.UriBuilder("cgi-bin/media_rename");
-            UriBuilder sourceUri = CommMethod.UriBuilder(Entry.FullPath);
-            UriBuilder targetUri = CommMethod.UriBuilder(Target.FullPath + "/" + Entry.Name);
 
-            // Only the Path part of each builder is sent as the query value.
-            AddQuery(oldUri, "old_name=" + sourceUri.Path);
-            AddQuery(oldUri, "new_name=" + targetUri.Path);
+            AddQuery(oldUri, "old_name=" + Uri.EscapeDataString(RemoveBeginSlash(Entry.FullPath)));
+            AddQuery(oldUri, "new_name=" + Uri.EscapeDataString(RemoveBeginSlash(Target.FullPath + "/" + Entry.Name)));
 
             WebClient wc = WebClient;
             wc.UploadStringCompleted += wc_UploadStringCompleted;

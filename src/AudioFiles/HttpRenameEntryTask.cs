@@ -11,10 +11,16 @@ namespace TALDEZA.TaldeTro.AudioFiles
     {
         public override string Name
         {
-            get { return string.Format("Renaming directory {0}...", this.Entry.OldName); }
+            get { return string.Format("Renaming directory {0}...", this.OldName); }
         }
 
         public Entry Entry { get; set; }
+
+        /// <summary>
+        /// The entry's name before the change, taken when the task is queued; Entry.OldName
+        /// already holds the new name when the task runs.
+        /// </summary>
+        public string OldName { get; set; }
 
         protected override void _Go()
         {
@@ -24,7 +30,7 @@ namespace TALDEZA.TaldeTro.AudioFiles
             string dir = Path.GetDirectoryName(this.Entry.FullPath).Replace('\\', '/') + "/";
 
             // Q-Sys DSP is expecting an absolute url, relative to the Media folder.
-            AddQuery(builder, "old_name=" + Uri.EscapeDataString(dir + this.Entry.OldName));
+            AddQuery(builder, "old_name=" + Uri.EscapeDataString(dir + this.OldName));
             // Old and new names share the same directory, so this never moves an entry.
             AddQuery(builder, "new_name=" + Uri.EscapeDataString(dir + this.Entry.Name));
 

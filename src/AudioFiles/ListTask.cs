@@ -58,9 +58,9 @@ namespace TALDEZA.TaldeTro.AudioFiles
             Task task = sender as Task;
             if (task != null)
             {
-                // Any property change on the child copies both its progress and its error.
+                // Any property change on the child copies its progress; its error is taken when
+                // it is done, so a later child does not wipe an earlier one's error.
                 Progress = task.Progress;
-                this.Error = task.Error;
             }
         }
 

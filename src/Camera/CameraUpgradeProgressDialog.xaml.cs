@@ -21,8 +21,9 @@ namespace TALDEZA.TaldeTro.Camera
             this.Loaded += CameraUpgradeProgressDialog_Loaded;
         }
 
-        private void CameraUpgradeProgressDialog_Loaded(object sender, RoutedEventArgs e)
+        private async void CameraUpgradeProgressDialog_Loaded(object sender, RoutedEventArgs e)
         {
+            Update(await Manager.LoadFirmwareStatus());
         }
 
         /// <summary>

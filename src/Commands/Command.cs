@@ -209,6 +209,10 @@ namespace TALDEZA.TaldeTro.Commands
                 {
                     cmd = new PagingBgmRoute();
                 }
+                else if (subEl.Name == PagingAuxRoute.XmlName)
+                {
+                    cmd = new PagingAuxRoute();
+                }
                 else if (subEl.Name == ControlCommand.XmlName)
                 {
                     cmd = new ControlCommand();

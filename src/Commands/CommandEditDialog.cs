@@ -31,6 +31,7 @@ namespace TALDEZA.TaldeTro.Commands
             Unloaded += (s, e) => CurrentEdit = null;
 
             InitializeComponent();
+            cmdEditView.txtName.Loaded += TextBox_Loaded;
         }
 
         void TextBox_Loaded(object sender, RoutedEventArgs e)

@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 using ActiproSoftware.Windows.Controls.Editors;
 using TALDEZA.TaldeTro.EditHelper;
@@ -13,6 +14,8 @@ namespace TALDEZA.TaldeTro.Commands
         {
             this.Resources.MergedDictionaries.Add(SharedDictionaryManager.SharedDictionary);
             this.InitializeComponent();
+            // Only paging commands have outputs.
+            DataContextChanged += (s, e) => _Outputs.Visibility = DataContext is IMultiEditCommand ? Visibility.Visible : Visibility.Collapsed;
         }
 
         /// <summary>

@@ -29,6 +29,7 @@ namespace TALDEZA.TaldeTro.Commands
             InitializeComponent();
             // The XAML binds to members of this control itself.
             DataContext = this;
+            Command.CommandTagsChanged += Command_CommandTagsChanged;
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text;
 using System.Xml;
@@ -12,6 +13,7 @@ namespace TALDEZA.TaldeTro.Commands
 {
     public class PagingAuxRoute : PagingCommand
     {
+        public static string XmlName = "AuxRoute";
 
         /// <summary>
         /// New aux routes start on input 1 with BGM muted.
@@ -76,11 +78,19 @@ namespace TALDEZA.TaldeTro.Commands
         /// </summary>
         public override void ToXml(System.Xml.XmlWriter writer)
         {
-            writer.WriteStartElement("AuxRoute");
+            writer.WriteStartElement(PagingAuxRoute.XmlName);
             writer.SetAttribute("Input", AuxInput);
             writer.SetAttributeEnum("BgmEffect", BgmEffect);
             this.WriteDestinations(writer);
             writer.WriteEndElement();
+        }
+
+        public override void FromXml(System.Xml.XmlElement cmdEl, Dictionary<string, Tag> tags)
+        {
+            this.AuxInput = cmdEl.GetAttributeInt("Input");
+            this.BgmEffect = cmdEl.GetAttributeEnum<BgmEffect>("BgmEffect");
+            this.ParseDestinations(cmdEl, tags);
+            base.FromXml(cmdEl, tags);
         }
     }
 }

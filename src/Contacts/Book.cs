@@ -62,7 +62,7 @@ namespace TALDEZA.TaldeTro.Contacts
         public string Name
         {
             get { return _Name; }
-            set { _Name = value; OnPropertyChanged("Name"); OnPropertyChanged("Sort"); }
+            set { _Name = value; OnPropertyChanged("Name"); OnPropertyChanged("SortName"); }
         }
         /// <summary>
         /// Built fresh from Name on every read and left out of the saved JSON.

@@ -9,7 +9,7 @@ using TALDEZA.TaldeTro.Sources;
 
 namespace TALDEZA.TaldeTro.Priorities
 {
-    public partial class PriorityView : UserControl
+    public partial class PriorityView : UserControl, IHelpItem
     {
         public string HelpLink { get { return "Priorities"; } }
 

@@ -77,8 +77,8 @@ namespace TALDEZA.TaldeTro.Scheduling
             InitializeComponent();
             DataContext = DesignSettings.Current.Schedule;
             // Subscribed only while loaded, so the shared schedule holds no reference to an
-            // unloaded view.
-            Loaded += (s, e) => { DesignSettings.Current.Schedule.Events.CollectionChanged += Events_CollectionChanged; };
+            // unloaded view; a schedule loaded meanwhile is shown on Loaded.
+            Loaded += (s, e) => { DesignSettings.Current.Schedule.Events.CollectionChanged += Events_CollectionChanged; UpdateDays(); };
             Unloaded += (s, e) => { DesignSettings.Current.Schedule.Events.CollectionChanged -= Events_CollectionChanged; };
             // Set after InitializeComponent because OnDateChanged runs UpdateDays, which reads the
             // _Day and _Weeks toggles.
@@ -87,17 +87,17 @@ namespace TALDEZA.TaldeTro.Scheduling
         }
 
         /// <summary>
-        /// Any change to the event list recomputes the occurrences of the visible days.
+        /// Any change to the event list rebuilds the visible days and the occurrence list.
         /// </summary>
         private void Events_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            DesignSettings.Current.Schedule.UpdateOccurrences(Days);
+            UpdateDays();
         }
 
         /// <summary>
         /// Mode comes from the toggles: day, then week, otherwise month.
         /// </summary>
-        private void UpdateDays()
+        internal void UpdateDays()
         {
             _Days.Clear();
             if (_Day.IsChecked == true)
@@ -240,7 +240,10 @@ namespace TALDEZA.TaldeTro.Scheduling
             EventOccurrence occ = Util.GetDataContext<EventOccurrence>(e.OriginalSource);
             if (occ != null)
             {
-                EventEditDialog.Edit(occ.Event, this);
+                if (EventEditDialog.Edit(occ.Event, this))
+                {
+                    UpdateDays();
+                }
                 e.Handled = true;
                 return;
             }
@@ -249,7 +252,10 @@ namespace TALDEZA.TaldeTro.Scheduling
             Event evt = Util.GetDataContext<Event>(e.OriginalSource);
             if (evt != null)
             {
-                EventEditDialog.Edit(evt, this);
+                if (EventEditDialog.Edit(evt, this))
+                {
+                    UpdateDays();
+                }
                 e.Handled = true;
                 return;
             }
@@ -320,12 +326,20 @@ namespace TALDEZA.TaldeTro.Scheduling
             CreateNewEvent(FirstDay);
         }
 
+        /// <summary>
+        /// The menu items of the grids target their DataGrid, so the selected row is edited.
+        /// </summary>
         private void EditEvent_CanExecute(object sender, CanExecuteRoutedEventArgs e)
         {
+            e.CanExecute = GetEvent(e.OriginalSource) != null;
         }
 
         private void EditEvent_Executed(object sender, ExecutedRoutedEventArgs e)
         {
+            if (EventEditDialog.Edit(GetEvent(e.OriginalSource), this))
+            {
+                UpdateDays();
+            }
         }
 
         #endregion

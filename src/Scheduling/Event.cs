@@ -111,9 +111,8 @@ namespace TALDEZA.TaldeTro.Scheduling
 				{
 					_StartDate = value;
 					OnPropertyChanged("StartDate");
-					// These labels and the description are built from StartDate, so they are
-					// raised with it.
-					OnPropertyChanged("RecurrenceDayOfMonthLabel");
+					// The weekday label and the description are built from StartDate, so they
+					// are raised with it.
 					OnPropertyChanged("RecurrenceDayOfWeekLabel");
 					OnPropertyChanged("RecurrenceDescription");
 				}
@@ -265,8 +264,6 @@ namespace TALDEZA.TaldeTro.Scheduling
 							}
 						case Recurrence.Monthly:
 							{
-								// The simple monthly text uses DayOfMonth, while the advanced text
-								// uses StartDate.Day through RecurrenceDayOfMonthLabel.
 								return string.Format("Every month at {0:t} on the {1} day", StartDate, GetNumberString(DayOfMonth));
 							}
 						default:
@@ -435,6 +432,7 @@ namespace TALDEZA.TaldeTro.Scheduling
 				{
 					_DayOfMonth = value;
 					OnPropertyChanged("DayOfMonth");
+					OnPropertyChanged("RecurrenceDayOfMonthLabel");
 					OnPropertyChanged("RecurrenceDescription");
 				}
 			}
@@ -469,8 +467,7 @@ namespace TALDEZA.TaldeTro.Scheduling
 		{
 			get
 			{
-				// This label uses StartDate.Day, not DayOfMonth.
-				return string.Format("on the {0} day of the month", GetNumberString(StartDate.Day));
+				return string.Format("on the {0} day of the month", GetNumberString(DayOfMonth));
 			}
 		}
 
@@ -478,9 +475,9 @@ namespace TALDEZA.TaldeTro.Scheduling
 		{
 			get
 			{
-				// Week-of-month by integer division: day 10 gives 10 / 7 + 1 = 2, which prints
-				// "2nd". The weekday name comes from the current culture.
-				return string.Format("on the {0} {1} of the month", GetNumberString((StartDate.Day / 7) + 1), StartDate.ToString("dddd"));
+				// Week of the month as the expansion counts it: days 1 to 7 give "1st", day 14
+				// gives "2nd". The weekday name comes from the current culture.
+				return string.Format("on the {0} {1} of the month", GetNumberString((StartDate.Day - 1) / 7 + 1), StartDate.ToString("dddd"));
 			}
 		}
 

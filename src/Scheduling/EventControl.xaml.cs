@@ -23,7 +23,11 @@ namespace TALDEZA.TaldeTro.Scheduling
 				EventOccurrence occurance = DataContext as EventOccurrence;
 				if (occurance != null)
 				{
-					EventEditDialog.Edit(occurance.Event, this);
+					// An enclosing calendar shows the edited event on its new days.
+					if (EventEditDialog.Edit(occurance.Event, this))
+					{
+						Util.GetParent<CalendarView>(this)?.UpdateDays();
+					}
 					e.Handled = true;
 				}
 			}

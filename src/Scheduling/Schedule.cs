@@ -188,14 +188,13 @@ namespace TALDEZA.TaldeTro.Scheduling
                     }
                     else if (schedEvent.Recurrence == Recurrence.Monthly)
                     {
+                        // Months from the start month to this one, e.g. January to April is 3.
+                        spanDays = (day.Date.Year - schedEvent.StartDate.Year) * 12 + day.Date.Month - schedEvent.StartDate.Month;
+                        count = spanDays / schedEvent.RecurrenceCount;
                         if (schedEvent.RecurrenceMonth == RecurrenceMonth.DayOfMonth)
                         {
                             if (day.Date.Day != schedEvent.DayOfMonth)
                                 continue;
-
-                            // Months from the start month to this one, e.g. January to April is 3.
-                            spanDays = (day.Date.Year - schedEvent.StartDate.Year) * 12 + day.Date.Month - schedEvent.StartDate.Month;
-                            count = spanDays / schedEvent.RecurrenceCount;
                         }
                         else
                         {
@@ -207,9 +206,6 @@ namespace TALDEZA.TaldeTro.Scheduling
 
                             if (day.Date.DayOfWeek != schedEvent.StartDate.DayOfWeek)
                                 continue;
-
-                            spanDays = dateWeek;
-                            count = spanDays / schedEvent.RecurrenceCount;
                         }
                     }
                     else if (schedEvent.Recurrence == Recurrence.Daily)

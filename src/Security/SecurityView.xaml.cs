@@ -8,6 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
+using TALDEZA.TaldeTro.EditHelper;
 using TALDEZA.TaldeTro.Sources;
 using TALDEZA.TaldeTro.Tags;
 using ActiproSoftware.Windows.Controls.Editors;
@@ -144,6 +145,50 @@ namespace TALDEZA.TaldeTro.Security
 
 			public bool IsAdministrationInterfaceHidden {
 				get { return !IsAdministrationInterfaceVisible; }
+			}
+
+			private ObservableCollection<OutputSpec<Tag>> _TagSpecs;
+			/// <summary>
+			/// One choice per design tag: selected when every edited user has it, clear when none
+			/// has, mixed (null) otherwise.
+			/// </summary>
+			public ObservableCollection<OutputSpec<Tag>> TagSpecs {
+				get {
+					if (_TagSpecs == null) {
+						_TagSpecs = new ObservableCollection<OutputSpec<Tag>>();
+						foreach (Tag tag in DesignSettings.Current.TagManager.Tags.OrderBy(t => t.Name)) {
+							int count = EditedItems.Count(u => u.Tags.Contains(tag));
+							_TagSpecs.Add(new OutputSpec<Tag>() { Value = tag, IsSelected = count == 0 ? false : count == EditedItems.Count() ? (bool?)true : null });
+						}
+					}
+					return _TagSpecs;
+				}
+			}
+
+			/// <summary>
+			/// Selects the tag of that name for every edited user; a name the design lacks makes a
+			/// new tag, added to the design by Apply.
+			/// </summary>
+			public void AddTag(string name) {
+				OutputSpec<Tag> spec = TagSpecs.FirstOrDefault(s => s.Value.Name == name);
+				if (spec == null) {
+					spec = new OutputSpec<Tag>() { Value = new Tag(name) };
+					TagSpecs.Add(spec);
+				}
+				spec.IsSelected = true;
+			}
+
+			public override void Apply() {
+				base.Apply();
+				// Null when TagSpecs was never read; the users' tags then stay as they were.
+				if (_TagSpecs != null) {
+					foreach (OutputSpec<Tag> spec in _TagSpecs) {
+						if (spec.IsSelected == true && !DesignSettings.Current.TagManager.Tags.Contains(spec.Value)) {
+							DesignSettings.Current.TagManager.Tags.Add(spec.Value);
+						}
+						foreach (User user in EditedItems) { spec.Apply(user.Tags); }
+					}
+				}
 			}
 		}
 

@@ -86,6 +86,14 @@ namespace TALDEZA.TaldeTro.Security
                 }
             }
         }
+
+        private void AddTag_Click(object sender, RoutedEventArgs e) {
+            string name = _NewTag.Text.Trim();
+            if (name.Length > 0) {
+                (DataContext as SecurityView.ValidatingMultiUser).AddTag(name);
+                _NewTag.Clear();
+            }
+        }
     }
 
     public class UserNameRule : ValidationRule

@@ -26,7 +26,8 @@ namespace TALDEZA.TaldeTro.Security
         }
 
         /// <summary>
-        /// Adds the guest when the design has none. A new guest has no permission.
+        /// Adds the guest when the design has none. A new guest has a new user's full access, so
+        /// a design with no other user keeps an administrator and a Load &amp; Connect user.
         /// </summary>
         public void Initialize()
         {
@@ -36,11 +37,6 @@ namespace TALDEZA.TaldeTro.Security
                 {
                     Name = "Guest",
                     IsGuest = true,
-                    Permissions = UserPermissions.None,
-                    IsUploadAndConnectAllowed = false,
-                    IsAdministrationInterfaceAllowed = false,
-                    IsExternalControlAllowed = false,
-                    IsMediaFileAccessAllowed = false,
                     Priority = DesignSettings.Current.PriorityManager.DefaultPriority,
                 };
                 _Users.Insert(0, guest);

@@ -370,9 +370,7 @@ namespace TALDEZA.TaldeTro.Softphone
 
 			// The contacts flag can be set here but never cleared.
 			saved.HasContacts |= hasContacts;
-			// Plain concatenation, so path must end with a separator: "C:\out\" gives
-			// "C:\out\settings/qtel_config.xml", while the read above used Path.Combine.
-			saved.Save(path + _GlobalConfigFile);
+			saved.Save(System.IO.Path.Combine(path, _GlobalConfigFile));
 		}
 
 	}

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
-using System.ComponentModel;
 using System.Linq;
 using TALDEZA.TaldeTro.Filter;
 
@@ -17,19 +16,11 @@ namespace TALDEZA.TaldeTro.Tags
 
         public event FilterNameChangedHandler FilterNameChanged;
 
-        readonly FilterButton _Owner;
-
         public TagFilterCollection(FilterButton owner)
         {
-            _Owner = owner;
         }
 
         public Predicate<object> BaseFilter { get; set; }
-
-        public string FilterName
-        {
-            get { return Count == 0 ? "All" : string.Join(", ", this.Select(t => t.Name)); }
-        }
 
         public bool Filter(object item)
         {
@@ -44,7 +35,6 @@ namespace TALDEZA.TaldeTro.Tags
         protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
         {
             base.OnCollectionChanged(e);
-            OnPropertyChanged(new PropertyChangedEventArgs("FilterName"));
             FilterNameChanged?.Invoke(this);
         }
     }

@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using TALDEZA.TaldeTro.Camera;
+using Xunit;
+
+namespace TALDEZA.TaldeTro.Tests
+{
+    public class CameraTests
+    {
+        [Fact]
+        public async Task SettingsRoundTripThroughCameraJson()
+        {
+            DesignSettings.Current.Reset();
+            var dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(Path.Combine(dir, "settings"));
+            File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "camera", "settings", "camera.json"), Path.Combine(dir, "settings", "camera.json"));
+            var file = AsyncFile.Local(dir);
+
+            var m = await Camera.Manager.Load(file);
+            // A stored block means manual multicast; a primary of None falls back to 1280x720.
+            Assert.Equal((false, "239.1.1.0", Resolution.Resolution1280x720), (m.IsAutoMulticast, m.MulticastAddressBlock, m.PrimaryResolution));
+
+            m.IsAutoMulticast = true;
+            m.UserName = "admin";
+            await m.Save(file);
+            m = await Camera.Manager.Load(file);
+
+            Assert.Equal((true, "", "admin"), (m.IsAutoMulticast, m.MulticastAddressBlock, m.UserName));
+            Assert.Equal((Resolution.Resolution1280x720, Resolution.Resolution320x180, FrameRate.Rate50Hz), (m.PrimaryResolution, m.SecondaryResolution, m.CameraFrameRate));
+        }
+
+        [Fact]
+        public async Task FirmwareStatusIsReadFromLoadedDesign()
+        {
+            DesignSettings.Current.Reset();
+            await Camera.Manager.Load(AsyncFile.Local(Path.Combine(AppContext.BaseDirectory, "data", "camera")));
+
+            var status = (await Camera.Manager.LoadFirmwareStatus())["Cam-1"];
+
+            Assert.Equal(("Upgrading", "1.0.0 -> 1.1.0", true), (status.status, status.friendly_version, status.is_upgrading));
+        }
+    }
+}

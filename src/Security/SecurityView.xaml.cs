@@ -158,7 +158,7 @@ namespace TALDEZA.TaldeTro.Security
 						_TagSpecs = new ObservableCollection<OutputSpec<Tag>>();
 						foreach (Tag tag in DesignSettings.Current.TagManager.Tags.OrderBy(t => t.Name)) {
 							int count = EditedItems.Count(u => u.Tags.Contains(tag));
-							_TagSpecs.Add(new OutputSpec<Tag>() { Value = tag, IsSelected = count == 0 ? false : count == EditedItems.Count() ? (bool?)true : null });
+							_TagSpecs.Add(new OutputSpec<Tag>() { Value = tag, IsSelected = UserSpecManager.Selection(count, EditedItems.Count()) });
 						}
 					}
 					return _TagSpecs;

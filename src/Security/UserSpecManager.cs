@@ -46,7 +46,10 @@ namespace TALDEZA.TaldeTro
             _Users.Add(users);
         }
 
-        static bool? Selection(int count, int of)
+        /// <summary>
+        /// True when all of the items have a choice, false when none has, null (mixed) otherwise.
+        /// </summary>
+        internal static bool? Selection(int count, int of)
         {
             return count == of ? true : count == 0 ? (bool?)false : null;
         }

@@ -455,13 +455,18 @@ namespace TALDEZA.TaldeTro
                 {
                     // For local files there is no server check, so the user named by UserName
                     // (else the guest) must match the entered PIN and every user needs
-                    // administration access, or the password prompt is shown again.
-                    CurrentUser = DesignSettings.Current.UserManager.Users.FirstOrDefault(u => u.Name == UserName)
+                    // administration access, or the password prompt is shown again; only a user
+                    // who passes becomes current.
+                    var user = DesignSettings.Current.UserManager.Users.FirstOrDefault(u => u.Name == UserName)
                         ?? DesignSettings.Current.UserManager.GuestAccount;
-                    if ((CurrentUser.IsGuest != true && CurrentUser.Pin != _Password.Password) || CurrentUser.IsAdministrationInterfaceAllowed != true)
+                    if ((user.IsGuest != true && user.Pin != CurrentPassword) || user.IsAdministrationInterfaceAllowed != true)
                     {
                         _Password.Password = string.Empty;
                         IsPasswordRequired = true;
+                    }
+                    else
+                    {
+                        CurrentUser = user;
                     }
                 }
                 else

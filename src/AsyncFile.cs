@@ -14,7 +14,8 @@ namespace TALDEZA.TaldeTro
     /// <summary>
     /// Reads and writes the files of a design: in a local folder (IsLocal), on a Core through
     /// WClient, or through Reflect with HClient against Session.Singleton.Endpoint. Names may
-    /// start with "/"; errors (WebException, HttpRequestException, IOException) reach the caller.
+    /// start with "/"; errors (WebException, HttpRequestException, IOException) reach the caller,
+    /// but for LoadJsonMedia.
     /// </summary>
     public class AsyncFile
     {
@@ -90,11 +91,20 @@ namespace TALDEZA.TaldeTro
         }
 
         /// <summary>
-        /// Reflect only: the media paths under dir, as the JSON list the endpoint returns.
+        /// Reflect only: the media paths under dir, as the JSON list the endpoint returns; null
+        /// when the listing cannot be had (an error status, no network, a time-out).
         /// </summary>
         public async Task<List<string>> LoadJsonMedia(string dir)
         {
-            string json = await HClient.GetStringAsync(ReflectUri("api/v0/media?dir=" + Uri.EscapeDataString(dir)));
+            string json;
+            try
+            {
+                json = await HClient.GetStringAsync(ReflectUri("api/v0/media?dir=" + Uri.EscapeDataString(dir)));
+            }
+            catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
+            {
+                return null;
+            }
             return JsonConvert.DeserializeObject<List<string>>(json);
         }
 

@@ -24,6 +24,7 @@ namespace CoreStandIn
         /// <summary>
         /// Port 0 picks a free port; Port tells which. With user (and password) every request
         /// needs that Basic header, with bearerToken that Bearer header; either one passes.
+        /// GET of qtel_status.xml and of a media file is open.
         /// </summary>
         public CoreServer(string dataFolder, int port, string user = null, string password = null, string bearerToken = null)
         {
@@ -83,8 +84,11 @@ namespace CoreStandIn
             var res = ctx.Response;
             try
             {
+                string path = Uri.UnescapeDataString(req.Url.AbsolutePath).Trim('/');
+                // The softphone status poll and the media player's preview send no credentials.
+                bool open = req.HttpMethod == "GET" && (path == "qtel_status.xml" || (path.StartsWith("media/") && File.Exists(Resolve(path))));
                 string auth = req.Headers["Authorization"];
-                if ((_Basic != null || _Bearer != null) && (auth == null || (auth != _Basic && auth != _Bearer)))
+                if (!open && (_Basic != null || _Bearer != null) && (auth == null || (auth != _Basic && auth != _Bearer)))
                 {
                     if (_Basic != null)
                     {
@@ -94,7 +98,6 @@ namespace CoreStandIn
                     return;
                 }
 
-                string path = Uri.UnescapeDataString(req.Url.AbsolutePath).Trim('/');
                 var query = ParseQuery(req.Url.Query);
                 bool write = req.HttpMethod == "PUT" || req.HttpMethod == "POST";
 

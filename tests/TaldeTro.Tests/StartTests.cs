@@ -89,7 +89,7 @@ namespace TALDEZA.TaldeTro.Tests
         }
 
         [Fact]
-        public async Task ReflectListsMediaAsJson()
+        public async Task ReflectListsMediaAsJsonOrNull()
         {
             Session.Singleton.Endpoint = $"http://127.0.0.1:{_Core.Port}/";
             var client = new HttpClient();
@@ -97,6 +97,8 @@ namespace TALDEZA.TaldeTro.Tests
             var file = new AsyncFile { IsReflect = true, HClient = client, DesignGuid = DesignGuid };
 
             Assert.Equal(new[] { "/media/media/Preambles/chime.wav" }, await file.LoadJsonMedia("/media/Preambles"));
+            // A listing that cannot be had (here a missing folder, 404) is null, as MainControl.LoadMedia expects.
+            Assert.Null(await file.LoadJsonMedia("/media/Missing"));
         }
 
         [Fact]
@@ -164,21 +166,16 @@ namespace TALDEZA.TaldeTro.Tests
             DesignSettings.Current.Reset();
             var phones = await Softphone.Manager.Load(CoreFile(Password));
             phones.Softphones.Add(new Softphone.Softphone { Name = "Softphone-2" });
-            int port;
-            // Update asks without credentials.
-            using (var open = new CoreServer(_Folder, 0))
-            {
-                open.Start();
-                port = open.Port;
-                await phones.Update(new CommunicationMethod("127.0.0.1", port));
-            }
+            // Update asks without credentials, of a Core that asks for them elsewhere.
+            await phones.Update(new CommunicationMethod("127.0.0.1", _Core.Port));
 
             // Softphone-1 has an empty message, so it shows its state.
             Assert.Equal(new[] { (Softphone.PhoneState.Registered, "Registered"), (Softphone.PhoneState.Failed, "NO STATUS") },
                 phones.Softphones.Select(p => (p.State, p.StatusString)));
 
             // With the Core gone every phone fails with the error.
-            await phones.Update(new CommunicationMethod("127.0.0.1", port));
+            _Core.Dispose();
+            await phones.Update(new CommunicationMethod("127.0.0.1", _Core.Port));
             Assert.All(phones.Softphones, p => Assert.Equal(Softphone.PhoneState.Failed, p.State));
             Assert.DoesNotContain(phones.Softphones, p => p.StatusString == "NO STATUS" || p.StatusString == "Registered");
         }

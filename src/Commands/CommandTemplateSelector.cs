@@ -24,6 +24,10 @@ namespace TALDEZA.TaldeTro.Commands
                     return element.FindResource("SnapshotTemplate") as DataTemplate;
                 else if(item is MultiEditControl)
                     return element.FindResource("ControlTemplate") as DataTemplate;
+                else if(item is MultiEditPagingBgmRoute)
+                    return element.FindResource("BgmRouteTemplate") as DataTemplate;
+                else if(item is MultiEditPagingAuxRoute)
+                    return element.FindResource("AuxRouteTemplate") as DataTemplate;
             }
             // Any other item, or a container that isn't a FrameworkElement, gets the base
             // selection.

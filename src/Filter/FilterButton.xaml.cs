@@ -58,5 +58,15 @@ namespace TALDEZA.TaldeTro.Filter
 				Items.Filter = new Predicate<object>(_TagFilterCollection.Filter);
 			}
 		}
+
+		void Tag_Checked(object sender, RoutedEventArgs e)
+		{
+			_TagFilterCollection.Add((sender as FrameworkElement).DataContext as Tags.Tag);
+		}
+
+		void Tag_Unchecked(object sender, RoutedEventArgs e)
+		{
+			_TagFilterCollection.Remove((sender as FrameworkElement).DataContext as Tags.Tag);
+		}
 	}
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
-using TALDEZA.TaldeTro.Filter;
 
 namespace TALDEZA.TaldeTro.Tags
 {
@@ -16,8 +15,21 @@ namespace TALDEZA.TaldeTro.Tags
 
         public event FilterNameChangedHandler FilterNameChanged;
 
-        public TagFilterCollection(FilterButton owner)
+        /// <summary>
+        /// The owner is the FilterButton, not used here (nor named, so the class runs without WPF).
+        /// A tag that leaves the design (a reload clears them all) leaves the filter too, as its
+        /// check box does.
+        /// </summary>
+        public TagFilterCollection(object owner)
         {
+            var tags = DesignSettings.Current.TagManager.Tags;
+            tags.CollectionChanged += (s, e) =>
+            {
+                foreach (var tag in this.Where(t => !tags.Contains(t)).ToList())
+                {
+                    Remove(tag);
+                }
+            };
         }
 
         public Predicate<object> BaseFilter { get; set; }

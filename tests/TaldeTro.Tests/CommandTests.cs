@@ -5,6 +5,7 @@ using System.Xml;
 using TALDEZA.TaldeTro.Commands;
 using TALDEZA.TaldeTro.ExternalControls;
 using TALDEZA.TaldeTro.Tags;
+using TALDEZA.TaldeTro.Zones;
 using Xunit;
 
 namespace TALDEZA.TaldeTro.Tests
@@ -70,6 +71,44 @@ namespace TALDEZA.TaldeTro.Tests
 
             Assert.Equal(commands.Select(c => c.GetType()), ds.Commands.Select(c => c.GetType()));
             Assert.Equal(saved, Save());
+        }
+
+        [Fact]
+        public void RouteEditsAreWrittenAndReadBack()
+        {
+            var ds = DesignSettings.Current;
+            ds.Reset();
+            ds.ZoneCount = 2;
+            ds.BgmCount = 2;
+            var bgmA = new PagingBgmRoute { BgmInput = 1, IsAdHoc = false };
+            var bgmB = new PagingBgmRoute { BgmInput = 0, IsAdHoc = false };
+            var aux = new PagingAuxRoute { IsAdHoc = false };
+            foreach (var cmd in new Command[] { bgmA, bgmB, aux })
+            {
+                ds.Commands.Add(cmd);
+            }
+
+            // As CommandEditDialog edits two routes at once: differing inputs are mixed (null).
+            var bgmEdit = Assert.IsType<MultiEditPagingBgmRoute>(MultiEditCommand.GetEditCommand(new Command[] { bgmA, bgmB }));
+            Assert.Null(bgmEdit.Value.BgmInput);
+            Assert.Equal(new[] { ("Off", 0), ("BGM 1", 1), ("BGM 2", 2) }, bgmEdit.BgmChoices.Select(c => (c.Label, c.Index)));
+            bgmEdit.Value.BgmInput = bgmEdit.BgmChoices.Last().Index;
+            bgmEdit.OutputSpecs.OfType<ZoneSpec>().First().IsSelected = true;
+            bgmEdit.Apply();
+            var auxEdit = Assert.IsType<MultiEditPagingAuxRoute>(MultiEditCommand.GetEditCommand(aux));
+            auxEdit.Value.AuxInput = 3;
+            auxEdit.Value.BgmEffect = BgmEffect.Duck;
+            auxEdit.OutputSpecs.OfType<ZoneSpec>().Last().IsSelected = true;
+            auxEdit.Apply();
+
+            var saved = Save();
+            ds.Commands.Clear();
+            Command.CommandsFromXml(Load(saved));
+
+            Assert.Equal(new[] { (2, "Zone 1"), (2, "Zone 1") },
+                ds.Commands.OfType<PagingBgmRoute>().Select(r => (r.BgmInput.Value, r.Zones.Zones.Single().Name)));
+            var route = ds.Commands.OfType<PagingAuxRoute>().Single();
+            Assert.Equal((3, BgmEffect.Duck, "Zone 2"), (route.AuxInput.Value, route.BgmEffect.Value, route.Zones.Zones.Single().Name));
         }
 
         [Fact]

@@ -12,8 +12,7 @@ namespace TALDEZA.TaldeTro.Tests
         public async Task SettingsRoundTripThroughCameraJson()
         {
             DesignSettings.Current.Reset();
-            var dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(Path.Combine(dir, "settings"));
+            var dir = TestFiles.NewDesignFolder();
             File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "camera", "settings", "camera.json"), Path.Combine(dir, "settings", "camera.json"));
             var file = AsyncFile.Local(dir);
 

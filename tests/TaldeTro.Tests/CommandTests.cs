@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Text;
-using System.Xml;
 using TALDEZA.TaldeTro.Commands;
 using TALDEZA.TaldeTro.ExternalControls;
 using TALDEZA.TaldeTro.Tags;
@@ -14,21 +12,7 @@ namespace TALDEZA.TaldeTro.Tests
     {
         static string Save()
         {
-            var sb = new StringBuilder();
-            using (var writer = XmlWriter.Create(sb))
-            {
-                writer.WriteStartElement("PagingConfig");
-                Command.CommandsToXml(writer);
-                writer.WriteEndElement();
-            }
-            return sb.ToString();
-        }
-
-        static XmlElement Load(string xml)
-        {
-            var doc = new XmlDocument();
-            doc.LoadXml(xml);
-            return doc.DocumentElement;
+            return TestFiles.WritePagingConfig(Command.CommandsToXml);
         }
 
         [Fact]
@@ -65,9 +49,9 @@ namespace TALDEZA.TaldeTro.Tests
 
             var saved = Save();
             ds.Commands.Clear();
-            Command.CommandsFromXml(Load(saved));
+            Command.CommandsFromXml(TestFiles.ReadRoot(saved));
             // A second load of the same file adds no duplicates.
-            Command.CommandsFromXml(Load(saved));
+            Command.CommandsFromXml(TestFiles.ReadRoot(saved));
 
             Assert.Equal(commands.Select(c => c.GetType()), ds.Commands.Select(c => c.GetType()));
             Assert.Equal(saved, Save());
@@ -103,7 +87,7 @@ namespace TALDEZA.TaldeTro.Tests
 
             var saved = Save();
             ds.Commands.Clear();
-            Command.CommandsFromXml(Load(saved));
+            Command.CommandsFromXml(TestFiles.ReadRoot(saved));
 
             Assert.Equal(new[] { (2, "Zone 1"), (2, "Zone 1") },
                 ds.Commands.OfType<PagingBgmRoute>().Select(r => (r.BgmInput.Value, r.Zones.Zones.Single().Name)));

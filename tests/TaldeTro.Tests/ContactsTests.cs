@@ -14,8 +14,7 @@ namespace TALDEZA.TaldeTro.Tests
         public async Task LocalAndLdapBooksReadBackAfterSave()
         {
             DesignSettings.Current.Reset();
-            var dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(Path.Combine(dir, "settings"));
+            var dir = TestFiles.NewDesignFolder();
             var loaded = await Contacts.Manager.Load(AsyncFile.Local(Path.Combine(AppContext.BaseDirectory, "data", "contacts")));
 
             await loaded.Save(AsyncFile.Local(dir));

@@ -78,8 +78,7 @@ namespace TALDEZA.TaldeTro.Tests
             ds.Schedule.AddEvent(new Event { Name = "Close", StartDate = new DateTime(2025, 1, 14, 21, 0, 0), Command = command, IsAdvanced = true,
                 Recurrence = Recurrence.Monthly, RecurrenceMonth = RecurrenceMonth.DayOfWeek, RecurrenceEnd = RecurrenceEnd.AfterN, RecurrenceEndCount = 2 });
             ds.Schedule.AddEvent(new Event { Name = "No command", IsEnabled = false });
-            var folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(Path.Combine(folder, "settings"));
+            var folder = TestFiles.NewDesignFolder();
             try
             {
                 var file = AsyncFile.Local(folder);

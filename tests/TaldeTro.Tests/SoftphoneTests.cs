@@ -14,8 +14,7 @@ namespace TALDEZA.TaldeTro.Tests
         public async Task DefaultExtractMergesDesignPhonesWithSavedFile()
         {
             DesignSettings.Current.Reset();
-            var dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-            Directory.CreateDirectory(Path.Combine(dir, "settings"));
+            var dir = TestFiles.NewDesignFolder();
             File.Copy(Path.Combine(AppContext.BaseDirectory, "data", "softphone", "settings", "qtel_config.xml"), Path.Combine(dir, "settings", "qtel_config.xml"));
             var design = new List<Softphone.Softphone>
             {

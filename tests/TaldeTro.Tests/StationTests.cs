@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Xml;
 using TALDEZA.TaldeTro.Commands;
 using TALDEZA.TaldeTro.Security;
@@ -13,16 +12,7 @@ namespace TALDEZA.TaldeTro.Tests
     {
         static XmlElement SaveStations()
         {
-            var text = new StringWriter();
-            using (var writer = XmlWriter.Create(text))
-            {
-                writer.WriteStartElement("PagingConfig");
-                PageStation.StationsToXml(writer);
-                writer.WriteEndElement();
-            }
-            var doc = new XmlDocument();
-            doc.LoadXml(text.ToString());
-            return doc.DocumentElement;
+            return TestFiles.ReadRoot(TestFiles.WritePagingConfig(PageStation.StationsToXml));
         }
 
         [Fact]

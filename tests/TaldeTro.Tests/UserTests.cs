@@ -1,6 +1,4 @@
-using System.IO;
 using System.Linq;
-using System.Xml;
 using TALDEZA.TaldeTro.Commands;
 using TALDEZA.TaldeTro.Security;
 using TALDEZA.TaldeTro.Tags;
@@ -31,16 +29,7 @@ namespace TALDEZA.TaldeTro.Tests
             ann.AvailableTags.Add(night);
             ds.UserManager.Users.Add(ann);
 
-            var text = new StringWriter();
-            using (var writer = XmlWriter.Create(text))
-            {
-                writer.WriteStartElement("PagingConfig");
-                ds.UserManager.ToXml(writer);
-                writer.WriteEndElement();
-            }
-            var doc = new XmlDocument();
-            doc.LoadXml(text.ToString());
-            ds.UserManager.FromXml(doc.DocumentElement);
+            ds.UserManager.FromXml(TestFiles.ReadRoot(TestFiles.WritePagingConfig(ds.UserManager.ToXml)));
 
             Assert.Equal(new bool?[] { true, false }, ds.UserManager.Users.Select(u => u.IsGuest));
             var user = ds.UserManager.Users[1];

@@ -1,6 +1,4 @@
 using System.Linq;
-using System.Text;
-using System.Xml;
 using TALDEZA.TaldeTro.Tags;
 using TALDEZA.TaldeTro.Zones;
 using Xunit;
@@ -27,17 +25,9 @@ namespace TALDEZA.TaldeTro.Tests
             ds.Zones.Add(new Zone { Name = "Old", Group = "Gone", IsLocal = false });
             ds.Zones.Add(new DummyZone { Name = "big dummy", Group = "Annex", IsLocal = false });
 
-            var sb = new StringBuilder();
-            using (var writer = XmlWriter.Create(sb))
-            {
-                writer.WriteStartElement("PagingConfig");
-                Zone.ToXml(writer);
-                writer.WriteEndElement();
-            }
+            var saved = TestFiles.WritePagingConfig(Zone.ToXml);
             ds.ZoneCount = 2;
-            var doc = new XmlDocument();
-            doc.LoadXml(sb.ToString());
-            Zone.FromXml(doc.DocumentElement);
+            Zone.FromXml(TestFiles.ReadRoot(saved));
 
             Assert.Equal(new[] { "Hall", "Zone 2", "Bar", "big dummy" }, ds.Zones.Select(z => z.Name));
             Assert.Equal(tag, Assert.Single(ds.Zones[0].Tags));

@@ -265,19 +265,18 @@ namespace CoreStandIn
         {
             if (!File.Exists(full))
                 throw new FileNotFoundException("Not found");
-            byte[] bytes = File.ReadAllBytes(full);
-            res.StatusCode = 200;
-            res.ContentType = "application/octet-stream";
-            res.ContentLength64 = bytes.Length;
-            res.OutputStream.Write(bytes, 0, bytes.Length);
-            res.Close();
+            Send(res, 200, "application/octet-stream", File.ReadAllBytes(full));
         }
 
         private static void Send(HttpListenerResponse res, int status, string contentType, string body)
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(body);
+            Send(res, status, contentType + "; charset=utf-8", Encoding.UTF8.GetBytes(body));
+        }
+
+        private static void Send(HttpListenerResponse res, int status, string contentType, byte[] bytes)
+        {
             res.StatusCode = status;
-            res.ContentType = contentType + "; charset=utf-8";
+            res.ContentType = contentType;
             res.ContentLength64 = bytes.Length;
             res.OutputStream.Write(bytes, 0, bytes.Length);
             res.Close();

@@ -240,10 +240,7 @@ namespace TALDEZA.TaldeTro.Scheduling
             EventOccurrence occ = Util.GetDataContext<EventOccurrence>(e.OriginalSource);
             if (occ != null)
             {
-                if (EventEditDialog.Edit(occ.Event, this))
-                {
-                    UpdateDays();
-                }
+                Edit(occ.Event);
                 e.Handled = true;
                 return;
             }
@@ -252,10 +249,7 @@ namespace TALDEZA.TaldeTro.Scheduling
             Event evt = Util.GetDataContext<Event>(e.OriginalSource);
             if (evt != null)
             {
-                if (EventEditDialog.Edit(evt, this))
-                {
-                    UpdateDays();
-                }
+                Edit(evt);
                 e.Handled = true;
                 return;
             }
@@ -336,7 +330,15 @@ namespace TALDEZA.TaldeTro.Scheduling
 
         private void EditEvent_Executed(object sender, ExecutedRoutedEventArgs e)
         {
-            if (EventEditDialog.Edit(GetEvent(e.OriginalSource), this))
+            Edit(GetEvent(e.OriginalSource));
+        }
+
+        /// <summary>
+        /// Opens the event in its dialog; an accepted edit is shown on the event's new days.
+        /// </summary>
+        private void Edit(Event evt)
+        {
+            if (EventEditDialog.Edit(evt, this))
             {
                 UpdateDays();
             }

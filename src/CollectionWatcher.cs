@@ -16,8 +16,8 @@ namespace TALDEZA.TaldeTro
 		}
 
 		/// <summary>
-		/// Add and Remove subscribe and unsubscribe item PropertyChanged; Reset unsubscribes every
-		/// watched item, because Reset carries no OldItems. Replace and Move change no
+		/// Add and Remove subscribe and unsubscribe item PropertyChanged, Replace does both; Reset
+		/// unsubscribes every watched item, because Reset carries no OldItems. Move changes no
 		/// subscriptions.
 		/// </summary>
 		void collection_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -39,6 +39,7 @@ namespace TALDEZA.TaldeTro
 					}
 					break;
 				case NotifyCollectionChangedAction.Remove:
+				case NotifyCollectionChangedAction.Replace:
 					if (e.OldItems != null)
 					{
 						foreach (object item in e.OldItems)
@@ -51,6 +52,8 @@ namespace TALDEZA.TaldeTro
 							}
 						}
 					}
+					if (e.Action == NotifyCollectionChangedAction.Replace)
+						goto case NotifyCollectionChangedAction.Add;
 					break;
 				case NotifyCollectionChangedAction.Reset:
 					foreach (INotifyPropertyChanged notify in _Watched)
@@ -59,7 +62,6 @@ namespace TALDEZA.TaldeTro
 					}
 					_Watched.Clear();
 					break;
-				case NotifyCollectionChangedAction.Replace:
 				case NotifyCollectionChangedAction.Move:
 				default:
 					break;

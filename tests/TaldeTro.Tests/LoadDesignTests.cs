@@ -45,5 +45,20 @@ namespace TALDEZA.TaldeTro.Tests
             var station = Assert.Single(ds.PageStations);
             Assert.Equal(("Lobby Station", "Fire"), (station.Name, station.Priority.Name));
         }
+
+        [Fact]
+        public void CodecReplacedInListMarksDirtyInPlaceOfOld()
+        {
+            var phones = new Softphone.Manager();
+            var old = new Softphone.Codec { Name = "G722" };
+            phones.Codecs.Add(old);
+            phones.Codecs[0] = new Softphone.Codec { Name = "PCMU" };
+            DesignSettings.Current.IsDirty = false;
+
+            old.IsEnabled = true;
+            Assert.False(DesignSettings.Current.IsDirty);
+            phones.Codecs[0].IsEnabled = true;
+            Assert.True(DesignSettings.Current.IsDirty);
+        }
     }
 }

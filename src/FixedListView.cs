@@ -88,7 +88,15 @@ namespace TALDEZA.TaldeTro
 		// and so the mouse up will not deselect.
 		protected override void OnMouseDown(MouseButtonEventArgs e)
 		{
-			this.SelectedItems.Clear();
+			if (this.SelectionMode == SelectionMode.Extended ||
+				this.SelectionMode == SelectionMode.Multiple)
+			{
+				this.SelectedItems.Clear();
+			}
+			else
+			{
+				this.SelectedItem = null;
+			}
 			base.OnMouseDown(e);
 		}
 
@@ -102,8 +110,10 @@ namespace TALDEZA.TaldeTro
 		private void Sort(string sortBy, ListSortDirection direction)
 		{
 			// The as-cast gives null unless the default view is a ListCollectionView, as for IList
-			// sources.
+			// sources; other lists are left unsorted.
 			ListCollectionView lcv = CollectionViewSource.GetDefaultView(this.ItemsSource) as ListCollectionView;
+			if (lcv == null)
+				return;
 			lcv.CustomSort = new CustomSort() { Property = sortBy, Direction = direction };
 			lcv.Refresh();
 		}

@@ -16,8 +16,8 @@ namespace TALDEZA.TaldeTro.Filter
         {
             FilterButton filterButton = sender as FilterButton;
             // The view's filter at the moment Items is set becomes the base filter, so a filter
-            // already on the view is kept.
-            filterButton._TagFilterCollection.BaseFilter = filterButton.Items.Filter;
+            // already on the view is kept; with Items null there is none.
+            filterButton._TagFilterCollection.BaseFilter = filterButton.Items?.Filter;
 
             // Rehook everything up to the filter
             filterButton._TagFilterCollection_FilterNameChanged(null);

@@ -132,7 +132,7 @@ namespace TALDEZA.TaldeTro
             if (this.ItemsReordered != null)
             {
                 // The control moves nothing itself; reordering is left to ItemsReordered handlers.
-                this.ItemsReordered(this, new ReorderEventArgs() { MovedItems = _MovedItems, TargetItem = tgt.DataContext });
+                this.ItemsReordered(this, new ReorderEventArgs() { MovedItems = _MovedItems, TargetItem = tgt != null ? tgt.DataContext : (e.OriginalSource as FrameworkContentElement)?.DataContext });
             }
             base.OnDrop(e);
         }

@@ -518,11 +518,13 @@ namespace TALDEZA.TaldeTro
 
         private async void Save()
         {
+            bool polling = _SettingsTimer.IsEnabled;
             try
             {
                 var af = AsyncFile;
                 // Stopped so the settings poll does not see the saved Guid as a change by someone
-                // else and reload in the middle of the save; the Load at the end restarts it.
+                // else and reload in the middle of the save; the Load at the end restarts it, and
+                // a failed save sets it back as it was.
                 _SettingsTimer.Stop();
 
                 StatusMessage = "Saving settings...";
@@ -550,15 +552,16 @@ namespace TALDEZA.TaldeTro
                 // Cleared before Load, which resets and reloads everything from the device.
                 DesignSettings.Current.IsDirty = false;
                 await Load();
+                // Only once the save went through; after a failure the unsaved edits stay
+                // flagged, so the close and save prompts still warn about them.
+                DesignSettings.Current.IsDirty = false;
             }
             catch (Exception ex)
             {
+                _SettingsTimer.IsEnabled = polling;
                 if (!CheckUnauthorizedOrForbidden(ex))
                     MessageBox.Show(string.Format("Error saving settings : {0}", ex.Message), "Settings Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
-            // Also runs after a failure, so unsaved edits are no longer flagged and the close
-            // prompt will not warn about them.
-            DesignSettings.Current.IsDirty = false;
         }
         /// <summary>
         /// Only a WebException with an HTTP response is counted; timeouts and other errors return

@@ -102,7 +102,7 @@ namespace TALDEZA.TaldeTro
             {
                 if (this._CommandChoices != null)
                 {
-                    // Only Add, Remove and Reset are mirrored. Move and Replace leave
+                    // Only Add, Remove, Replace and Reset are mirrored. Move leaves
                     // CommandChoices as it is.
                     if (e.Action == NotifyCollectionChangedAction.Add)
                     {
@@ -125,6 +125,11 @@ namespace TALDEZA.TaldeTro
                                 this.CommandChoices.Remove(i as Command);
                             }
                         }
+                    }
+                    else if (e.Action == NotifyCollectionChangedAction.Replace)
+                    {
+                        // The new command takes the old one's place.
+                        this.CommandChoices[this.CommandChoices.IndexOf(e.OldItems[0] as Command)] = e.NewItems[0] as Command;
                     }
                     else if (e.Action == NotifyCollectionChangedAction.Reset)
                     {
@@ -692,10 +697,11 @@ namespace TALDEZA.TaldeTro
                 {
                     this._Zones.Add(new Zone() { Name = string.Format("Zone {0}", i), OutputIndex = i, Group = "Local", IsLocal = true });
                 }
-                // The notification names HasPaging, not ZoneCount.
+                // The notification names HasPaging as well as ZoneCount.
                 if (PropertyChanged != null)
                 {
                     PropertyChanged(this, new PropertyChangedEventArgs("HasPaging"));
+                    PropertyChanged(this, new PropertyChangedEventArgs("ZoneCount"));
                 }
             }
         }
@@ -759,8 +765,8 @@ namespace TALDEZA.TaldeTro
         public static async void DefaultExtract(string path)
         {
             // Does nothing when settings/paging_config.xml already exists under path. Otherwise it
-            // builds defaults from paging_resources.xml into Current, saves them, and then resets
-            // Current.
+            // builds defaults from paging_resources.xml into Current, saves them unless that
+            // failed, and then resets Current.
             string pagingpath = Path.Combine(path, "settings");
 
             if (!File.Exists(Path.Combine(pagingpath, "paging_config.xml")))
@@ -789,18 +795,18 @@ namespace TALDEZA.TaldeTro
                             ParseResources.LoadPagingConfig(doc, Current);
                         });
                     }
+
+                    // Callers get control back at this await and cannot wait for the save or the
+                    // reset. The code after it may resume on another thread, so the thread check
+                    // is repeated.
+                    await Extract.Save(AsyncFile.Local(path), Current);
                 }
                 catch (Exception e)
                 {
-                    // A failure is only written to the console. The save below still runs with
-                    // whatever was loaded before the error.
+                    // A failure is only written to the console. Nothing is saved then, so the
+                    // defaults are built again on the next call.
                     System.Console.WriteLine("error extracting deafault settings {0}", e.Message);
                 }
-
-                // Callers get control back at this await and cannot wait for the save or the
-                // reset. The code after it may resume on another thread, so the thread check is
-                // repeated.
-                await Extract.Save(AsyncFile.Local(path), Current);
 
                 if (Application.Current == null || Thread.CurrentThread == Application.Current.Dispatcher.Thread)
                 {

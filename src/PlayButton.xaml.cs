@@ -142,6 +142,9 @@ namespace TALDEZA.TaldeTro {
 				}
 				catch (Exception ex) {
 					Console.WriteLine("error playing file {0}", ex.Message);
+					// Nothing plays, so the button is not left marked playing.
+					if (sender is PlayButton button)
+						button.IsPlaying = false;
 				}
 			}
 		}

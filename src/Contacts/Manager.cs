@@ -57,8 +57,8 @@ namespace TALDEZA.TaldeTro.Contacts
 
         public static async Task<Manager> Load(AsyncFile asyncFile)
         {
-            // Returned unchanged if loading fails, so a missing file or bad JSON yields an empty
-            // manager instead of an exception.
+            // Returned unchanged if loading fails, so a missing file, bad JSON, an empty file or a
+            // JSON null yields an empty manager instead of an exception or null.
             Manager manager = new Manager();
             try
             {
@@ -66,7 +66,7 @@ namespace TALDEZA.TaldeTro.Contacts
                 {
                     StreamReader reader = new StreamReader(s);
                     string configString = await reader.ReadToEndAsync();
-                    manager = JsonConvert.DeserializeObject<Manager>(configString);
+                    manager = JsonConvert.DeserializeObject<Manager>(configString) ?? manager;
                 }
             }
             catch (Exception e)

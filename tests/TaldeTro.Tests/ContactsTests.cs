@@ -29,6 +29,18 @@ namespace TALDEZA.TaldeTro.Tests
         }
 
         [Fact]
+        public async Task EmptyContactsFileLoadsAsEmptyManager()
+        {
+            DesignSettings.Current.Reset();
+            var dir = TestFiles.NewDesignFolder();
+            File.WriteAllText(Path.Combine(dir, "settings", "contacts.json"), "");
+
+            var m = await Contacts.Manager.Load(AsyncFile.Local(dir));
+
+            Assert.Empty(m.Books);
+        }
+
+        [Fact]
         public void RenamingBookAnnouncesSortName()
         {
             DesignSettings.Current.Reset();

@@ -140,12 +140,18 @@ namespace TALDEZA.TaldeTro.Commands
 			get
 			{
 				// A tag counts only if it is definitely selected and at least one real zone
-				// carries it. Null (mixed) specs never count.
+				// carries it. A null (mixed) spec counts for each command that keeps it, so
+				// commands that keep their own outputs pass.
 				if (OutputSpecs.OfType<TagSpec>().Any(t => t.IsSelected == true && t.Zones.Count > 0))
 				{
 					return true;
 				}
 				else if (OutputSpecs.OfType<ZoneSpec>().Any(z => z.IsSelected == true))
+				{
+					return true;
+				}
+				else if (EditedItems.All(cmd => OutputSpecs.OfType<TagSpec>().Any(t => t.IsSelected == null && t.Zones.Count > 0 && cmd.OutputTags.Contains(t.Tag))
+					|| OutputSpecs.OfType<ZoneSpec>().Any(z => z.IsSelected == null && cmd.Zones.Zones.Contains(z.Zone))))
 				{
 					return true;
 				}
@@ -211,7 +217,7 @@ namespace TALDEZA.TaldeTro.Commands
 
 		public void Validate()
 		{
-			// Checks the merged selection, not each command on its own.
+			// Checks the merged selection; mixed outputs are checked for each command on its own.
 			if (!this.AtLeastOneSelected)
 			{
 				throw new Exception("At least one output zone must be selected for each paging command");

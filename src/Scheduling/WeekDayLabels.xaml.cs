@@ -689,6 +689,8 @@ namespace TALDEZA.TaldeTro.EditHelper
         }
 	    private T _Value;
 	    protected List<object> Items = new List<object>();
+	    // What each mixed property holds on Value once nulled: null, or a value type's default.
+	    private Dictionary<string, object> _Mixed = new Dictionary<string, object>();
 
         public IEnumerable<T> EditedItems
         {
@@ -729,7 +731,7 @@ namespace TALDEZA.TaldeTro.EditHelper
 		            continue;
 
                 // The first item seeds every shared property. Each later item that differs nulls
-                // that property, which marks it as mixed.
+                // that property, which marks it as mixed; a value type gets its default instead.
                 if (IsEmpty)
                 {
 					prop.SetValue(Value, prop.GetValue(item, null), null);
@@ -738,6 +740,7 @@ namespace TALDEZA.TaldeTro.EditHelper
                 {
                     // If the properties are mis-matched, set to null
                     prop.SetValue(Value, null, null);
+                    _Mixed[prop.Name] = prop.GetValue(Value, null);
                 }
             }
 
@@ -756,9 +759,9 @@ namespace TALDEZA.TaldeTro.EditHelper
 						continue;
 
 					object o = prop.GetValue(Value, null);
-					// Null, meaning mixed, is never written back, so each item keeps its own value
-					// for that property.
-					if (o != null)
+					// Null, meaning mixed, is never written back, nor a mixed value type still at its
+					// default, so each item keeps its own value for that property.
+					if (o != null && !(_Mixed.ContainsKey(prop.Name) && o.Equals(_Mixed[prop.Name])))
 					{
 						prop.SetValue(item, o, null);
 					}

@@ -96,6 +96,25 @@ namespace TALDEZA.TaldeTro.Tests
         }
 
         [Fact]
+        public void EditOfRequestsSharingNothingKeepsEachOwnValues()
+        {
+            var ds = DesignSettings.Current;
+            ds.Reset();
+            ds.ZoneCount = 2;
+            var a = new PagingRequest { PreambleGain = -3 };
+            a.Zones.Zones.Add(ds.Zones[0]);
+            var b = new PagingRequest { PreambleGain = -6 };
+            b.Zones.Zones.Add(ds.Zones[1]);
+
+            // As CommandEditDialog's Ok does: differing outputs and gains are mixed.
+            var edit = Assert.IsType<MultiEditPagingRequest>(MultiEditCommand.GetEditCommand(new Command[] { a, b }));
+            edit.Validate();
+            edit.Apply();
+
+            Assert.Equal(new[] { (-3.0, "Zone 1"), (-6.0, "Zone 2") }, new[] { a, b }.Select(r => (r.PreambleGain, r.Zones.Zones.Single().Name)));
+        }
+
+        [Fact]
         public void CloneGetsNewGuid()
         {
             DesignSettings.Current.Reset();

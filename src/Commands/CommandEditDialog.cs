@@ -74,7 +74,7 @@ namespace TALDEZA.TaldeTro.Commands
             {
                 e.CanExecute = false;
             }
-            else if (DataContext is MultiEditPagingMessage && !(DataContext as MultiEditPagingMessage).AtLeastOneSelected)
+            else if (DataContext is MultiEditPagingRequest && !(DataContext as MultiEditPagingRequest).AtLeastOneSelected)
             {
                 e.CanExecute = false;
             }

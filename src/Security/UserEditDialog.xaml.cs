@@ -134,8 +134,9 @@ namespace TALDEZA.TaldeTro.Security
 			if (s == null) { return new ValidationResult(true, null); }
 			else if (string.IsNullOrEmpty(s)) { return new ValidationResult(false, "PIN cannot be empty"); }
 			else if (s.Trim().Length == 0) { return new ValidationResult(false, "PIN cannot be empty"); }
-			else if (UserEditDialog.OpenDialog != null && UserEditDialog.OpenDialog.UneditedUsers.Any
-				(u => IsEqual(value as string, u.Pin))) {
+			// Several users edited at once would all get this PIN.
+			else if (UserEditDialog.OpenDialog != null && (UserEditDialog.OpenDialog.UneditedUsers.Any
+				(u => IsEqual(value as string, u.Pin)) || (UserEditDialog.OpenDialog.DataContext as MultiEditPrioritySource<User>)?.IsMulti == true)) {
 				return new ValidationResult(false, "PIN must be unique");
 			}
 			return new ValidationResult(true, null);

@@ -27,6 +27,10 @@ namespace TALDEZA.TaldeTro.Scheduling
             if (!(parameter is string))
                 return DependencyProperty.UnsetValue;
 
+            // A button that becomes unchecked leaves the source to the newly checked one.
+            if (false.Equals(value))
+                return Binding.DoNothing;
+
             return Enum.Parse(targetType, parameter.ToString());
         }
     }

@@ -10,7 +10,7 @@ namespace TALDEZA.TaldeTro.Scheduling
         /// <summary>
         /// Values are the earliest original start, the new start and this event's start; shows this
         /// event shifted by the same offset. For example 9:00 moved to 14:00 turns 9:30 into
-        /// "2:30:00", as h is a 12-hour clock without AM/PM.
+        /// "2:30:00 PM", on a 12-hour clock with AM/PM.
         /// </summary>
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
@@ -20,7 +20,7 @@ namespace TALDEZA.TaldeTro.Scheduling
                 DateTime newVal = (DateTime)values[1];
                 DateTime adjusted = (DateTime)values[2];
                 TimeSpan timeDiff = (TimeSpan)(newVal - orig);
-                return adjusted.Add(timeDiff).ToString("h:mm:ss");
+                return adjusted.Add(timeDiff).ToString("h:mm:ss tt");
             }
 
             return DateTime.Now;

@@ -62,6 +62,7 @@ namespace TALDEZA.TaldeTro.Scheduling
 				{
 					_IsAdvanced = value;
 					OnPropertyChanged("IsAdvanced");
+					OnPropertyChanged("RecurrenceDescription");
 				}
 			}
 		}

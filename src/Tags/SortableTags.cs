@@ -34,7 +34,7 @@ namespace TALDEZA.TaldeTro.Tags
                 {
                     var tag1 = thisAsc.Current;
                     var tag2 = otherAsc.Current;
-                    if (tag1 != tag2)
+                    if (!tag1.Equals(tag2))
                         return tag1.SortName.CompareTo(tag2.SortName);
                 }
                 return Tags.Count().CompareTo(item.Tags.Count());

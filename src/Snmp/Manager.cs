@@ -169,12 +169,12 @@ namespace TALDEZA.TaldeTro.Snmp
         {
             Manager manager = new Manager();
             // Any failure here, such as a missing file or invalid JSON, leaves the defaults
-            // constructed above.
+            // constructed above; so does an empty file, which deserializes to null.
             try
             {
                 using (Stream s = await asyncFile.Load(_GlobalConfigFile))
                 {
-                    manager = JsonConvert.DeserializeObject<Manager>(await new StreamReader(s).ReadToEndAsync());
+                    manager = JsonConvert.DeserializeObject<Manager>(await new StreamReader(s).ReadToEndAsync()) ?? manager;
                 }
             }
             catch (Exception)

@@ -1,3 +1,5 @@
+using System.IO;
+using System.Threading.Tasks;
 using TALDEZA.TaldeTro.Snmp;
 using Xunit;
 
@@ -16,6 +18,19 @@ namespace TALDEZA.TaldeTro.Tests
             var m = new Snmp.Manager { V3AuthPassword = password, V3PrivPassword = password };
 
             Assert.Equal(valid ? null : "Password must be at least 8 characters", m[property]);
+        }
+
+        [Fact]
+        public async Task EmptySettingsFileLoadsDefaults()
+        {
+            // An interrupted save can leave snmp.json empty.
+            DesignSettings.Current.Reset();
+            var dir = TestFiles.NewDesignFolder();
+            File.WriteAllText(Path.Combine(dir, "settings", "snmp.json"), "");
+
+            var m = await Snmp.Manager.Load(AsyncFile.Local(dir));
+
+            Assert.Equal("public", m?.V2Community);
         }
     }
 }

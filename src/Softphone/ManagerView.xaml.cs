@@ -55,7 +55,7 @@ namespace TALDEZA.TaldeTro.Softphone
         {
             _StatusTimer.Stop();
 
-            if (DataContext is Manager && CommMethod.IsValid)
+            if (DataContext is Manager && CommMethod != null && CommMethod.IsValid)
             {
                 _StatusTimer.Start();
                 // Polls once at once, so status appears without waiting the first 2 seconds.

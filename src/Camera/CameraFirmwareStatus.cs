@@ -53,6 +53,7 @@ namespace TALDEZA.TaldeTro.Camera
                 {
                     _targetVersion = value;
                     NotifyOfPropertyChange("version_target");
+                    NotifyOfPropertyChange("friendly_version");
                 }
             }
         }
@@ -66,6 +67,7 @@ namespace TALDEZA.TaldeTro.Camera
                 {
                     _currentVersion = value;
                     NotifyOfPropertyChange("version_current");
+                    NotifyOfPropertyChange("friendly_version");
                 }
             }
         }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
 using TALDEZA.TaldeTro.Camera;
@@ -38,6 +39,21 @@ namespace TALDEZA.TaldeTro.Tests
             var status = (await Camera.Manager.LoadFirmwareStatus())["Cam-1"];
 
             Assert.Equal(("Upgrading", "1.0.0 -> 1.1.0", true), (status.status, status.friendly_version, status.is_upgrading));
+        }
+
+        [Fact]
+        public async Task FirmwareVersionChangeAnnouncesShownVersion()
+        {
+            DesignSettings.Current.Reset();
+            await Camera.Manager.Load(AsyncFile.Local(Path.Combine(AppContext.BaseDirectory, "data", "camera")));
+            var status = (await Camera.Manager.LoadFirmwareStatus())["Cam-1"];
+            var changed = new List<string>();
+            status.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+            // The upgrade dialog copies a newer status onto its row; its Version column shows friendly_version.
+            status.version_current = "1.1.0";
+
+            Assert.Contains("friendly_version", changed);
         }
     }
 }

@@ -377,7 +377,7 @@ namespace TALDEZA.TaldeTro.Camera
                 {
                     using (var sr = new StreamReader(fs))
                     {
-                        dictionary = (Dictionary<string, CameraFirmwareStatus>)jser.Deserialize(sr, typeof(Dictionary<string, CameraFirmwareStatus>));
+                        dictionary = (Dictionary<string, CameraFirmwareStatus>)jser.Deserialize(sr, typeof(Dictionary<string, CameraFirmwareStatus>)) ?? new Dictionary<string, CameraFirmwareStatus>();
                     }
                 }
             }
@@ -402,7 +402,7 @@ namespace TALDEZA.TaldeTro.Camera
                 {
                     using (var sr = new StreamReader(fs))
                     {
-                        cameraNames = (List<string>)jser.Deserialize(sr, typeof(List<string>));
+                        cameraNames = (List<string>)jser.Deserialize(sr, typeof(List<string>)) ?? new List<string>();
                     }
                 }
             }
@@ -518,11 +518,10 @@ namespace TALDEZA.TaldeTro.Camera
         {
             // Convert Base64 String to byte[]
             byte[] imageBytes = Convert.FromBase64String(base64String);
-            using (MemoryStream ms = new MemoryStream(imageBytes, 0, imageBytes.Length))
-            {
-                Image image = Image.FromStream(ms, true);
-                return image;
-            }
+            // Not disposed here: GDI+ reads the stream for as long as the image lives.
+            MemoryStream ms = new MemoryStream(imageBytes, 0, imageBytes.Length);
+            Image image = Image.FromStream(ms, true);
+            return image;
         }
 
         public string ImageToBase64(Image image, System.Drawing.Imaging.ImageFormat format)

@@ -283,6 +283,7 @@ namespace TALDEZA.TaldeTro.AudioFiles
         /// </summary>
         private async void LoadPlaylist(string name, string path)
         {
+            int initCount = _InitCount;
             WebClient wc = MainControl.GetWebClient(true);
 
             // Example: "/Playlists/x" becomes "media/Playlists/x" with a single slash.
@@ -298,8 +299,9 @@ namespace TALDEZA.TaldeTro.AudioFiles
                     FullPath = path,
                 };
                 newPlaylist.FromString(dataString);
-                // Files that have no "#QPL NAME" line, or an empty name, are not listed.
-                if (!String.IsNullOrEmpty(newPlaylist.Name))
+                // Files that have no "#QPL NAME" line, or an empty name, are not listed, nor
+                // are those of an earlier Init, whose list was cleared since.
+                if (!String.IsNullOrEmpty(newPlaylist.Name) && initCount == _InitCount)
                 {
                     _Playlists.Add(newPlaylist);
                 }
@@ -311,13 +313,19 @@ namespace TALDEZA.TaldeTro.AudioFiles
         }
 
         /// <summary>
+        /// Counts the calls of Init, so that a listing or download of an earlier call adds nothing.
+        /// </summary>
+        int _InitCount;
+
+        /// <summary>
         /// Clears the list, then reloads every playlist in the Playlists folder. Nothing is loaded
         /// while CommMethod is not valid.
         /// </summary>
         public void Init()
         {
             _Playlists.Clear();
-            if (CommMethod.IsValid)
+            int initCount = ++_InitCount;
+            if (CommMethod != null && CommMethod.IsValid)
             {
                 var getDirectory = new HttpGetDirectoryTask()
                 {
@@ -327,7 +335,7 @@ namespace TALDEZA.TaldeTro.AudioFiles
                 getDirectory.TaskDone += (Task t) =>
                 {
                     // A failed listing leaves the list empty and shows no message.
-                    if (getDirectory.Error == null)
+                    if (getDirectory.Error == null && initCount == _InitCount)
                     {
                         foreach (var f in getDirectory.Files)
                         {

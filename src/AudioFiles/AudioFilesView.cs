@@ -396,7 +396,7 @@ namespace TALDEZA.TaldeTro.AudioFiles
         /// </summary>
         void GetEntries()
         {
-            if (CommMethod.IsValid)
+            if (CommMethod != null && CommMethod.IsValid)
             {
                 HttpGetDirectoryTask gdt = new HttpGetDirectoryTask();
                 gdt.RemotePath = CurrentPath;
@@ -587,13 +587,13 @@ namespace TALDEZA.TaldeTro.AudioFiles
 
         void drag_EntryDrop(object sender, EntryDragEventArgs e)
         {
-            // Moves every writable selected entry, directories included, each as its own queued
-            // task.
+            // Moves every writable selected entry, directories included but not the ".." parent
+            // link, each as its own queued task.
             if (e.Target != null && e.Target.IsDragTarget)
             {
                 foreach (var file in _List.SelectedItems.OfType<Entry>())
                 {
-                    if (!file.IsReadonly)
+                    if (!file.IsReadonly && file.Name != "..")
                     {
                         AddTask(new HttpMoveEntryTask { Entry = file, Target = e.Target, CommMethod = CommMethod });
                     }
